@@ -201,8 +201,6 @@ public class FireBaseManager : MonoBehaviour
     }
     public async void SaveUserOnline()
     {
-         // ResetForm sets gender to an empty string, not "empty", so this check passes with no
-         // gender chosen.
          if (playerName.text == "" || city.text == "" ||age.text == "" ||gender == "empty" || isAgreed == false ||mobileNumber.text == "")
           {
 
@@ -653,7 +651,7 @@ public class FireBaseManager : MonoBehaviour
     #region Reset Registration Form
 
     /// <summary>
-    /// isAgreed is not reset here, so the next visitor is treated as already agreed.
+    /// Readies the form for the next visitor, who has to choose a gender and agree again.
     /// </summary>
     public void ResetForm()
     {
@@ -664,12 +662,13 @@ public class FireBaseManager : MonoBehaviour
         mobileNumber.text = string.Empty;
 
         // Reset gender selection
-        gender = string.Empty;
+        gender = "empty";
         genderButtons[0].GetComponent<Image>().sprite = maleDefaultSprite;
         genderButtons[1].GetComponent<Image>().sprite = femaleDefaultSprite;
 
         // Reset agreement button
         aggrementBtn.GetComponent<Button>().interactable = true;
+        isAgreed = false;
 
         Debug.Log("Form reset successfully.");
     }

@@ -19,10 +19,9 @@ public class ResourceTracker : MonoBehaviour
         {
             if ((int)winningItem.itemType == i + 1)
             {  
-                 // Non-numeric text parses to 0, and the value is written back without
-                 // incrementing.
+                 // Non-numeric text parses to 0, and the value is written back one higher.
                  int.TryParse(textMeshes[i].text, out int value);
-                 textMeshes[i].text = value.ToString();
+                 textMeshes[i].text = (value + 1).ToString();
             }
         }
     }

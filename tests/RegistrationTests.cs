@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class RegistrationTests : KioskTest
@@ -39,5 +40,32 @@ public class RegistrationTests : KioskTest
         Assert.Null(DataFile("GameData"));
         Assert.Null(Database("Users"));
         Assert.True(scene.gameManager.gamePanels[1].activeSelf);
+    }
+
+    [Fact]
+    public void AfterResetTheNextVisitorMustChooseAGenderAndAgree()
+    {
+        Register();
+        Engine.Frame(2);
+        form.ResetForm();
+
+        Assert.Equal(new[] { "", "", "", "" }, new[] { form.playerName.text, form.city.text, form.age.text, form.mobileNumber.text });
+        Assert.Same(form.maleDefaultSprite, form.genderButtons[0].GetComponent<Image>().sprite);
+        Assert.Same(form.femaleDefaultSprite, form.genderButtons[1].GetComponent<Image>().sprite);
+        Assert.True(form.aggrementBtn.GetComponent<Button>().interactable);
+
+        Fill();
+        form.DisableAgrrementButton();
+        form.SaveData();
+        form.ResetForm();
+        Fill();
+        form.SetGender(0);
+        form.SaveData();
+        Assert.Equal(1, (int)DataFile("GameData")[0][today]);
+
+        form.DisableAgrrementButton();
+        form.SaveData();
+        Assert.Equal(2, (int)DataFile("GameData")[0][today]);
+        Assert.Equal(2, (int)Database("No_Of_Times_Played/" + today));
     }
 }

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -67,5 +69,56 @@ public class RegistrationTests : KioskTest
         form.SaveData();
         Assert.Equal(2, (int)DataFile("GameData")[0][today]);
         Assert.Equal(2, (int)Database("No_Of_Times_Played/" + today));
+    }
+
+    [Fact]
+    public void TypedCharactersThatAFieldDoesNotTakeAreDropped()
+    {
+        form.playerName.text = "Jo3hn!";
+        form.age.text = "2a5";
+
+        Assert.Equal("John", form.playerName.text);
+        Assert.Equal("25", form.age.text);
+    }
+
+    [Fact]
+    public void SetGenderSwapsTheButtonsSprites()
+    {
+        form.SetGender(1);
+        Assert.Equal("Female", form.gender);
+        Assert.Same(form.maleDefaultSprite, form.genderButtons[0].GetComponent<Image>().sprite);
+        Assert.Same(form.femaleSelectedSprite, form.genderButtons[1].GetComponent<Image>().sprite);
+
+        form.SetGender(0);
+        Assert.Equal("Male", form.gender);
+        Assert.Same(form.maleSelectedSprite, form.genderButtons[0].GetComponent<Image>().sprite);
+        Assert.Same(form.femaleDefaultSprite, form.genderButtons[1].GetComponent<Image>().sprite);
+    }
+
+    [Fact]
+    public void GivingAgreementDisablesItsButton()
+    {
+        form.DisableAgrrementButton();
+
+        Assert.False(form.aggrementBtn.GetComponent<Button>().interactable);
+        Assert.True(form.isAgreed);
+    }
+
+    [Fact]
+    public void ASecondStartGoesOnFromTheFilesOfTheFirstRun()
+    {
+        Register();
+        form.GameResultUpdate("3");
+        // The offline entries are keyed by the millisecond of the save.
+        Thread.Sleep(5);
+
+        scene = new KioskScene();
+        Register();
+
+        Assert.Equal(2, (int)DataFile("GameData")[0][today]);
+        Assert.Equal(2, (int)Database("No_Of_Times_Played/" + today));
+        Assert.Equal(new[] { "3", "" }, DataFile("UserData")["Users"][today].Values().Select(entry => (string)entry["result"]));
+        Assert.Equal(2, Database("Users/" + today).Count());
+        Assert.Equal(1, (int)DataFile("GiftsData")["Result"][today]["3"]);
     }
 }

@@ -120,15 +120,11 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Kept in memory for the run.
+    /// Nothing in these scripts sets a value, so each key reads its default.
     /// </summary>
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, string> values = new Dictionary<string, string>();
-
-        public static string GetString(string key, string defaultValue) => values.TryGetValue(key, out string value) ? value : defaultValue;
-
-        public static void SetString(string key, string value) => values[key] = value;
+        public static string GetString(string key, string defaultValue) => defaultValue;
     }
 
     public static class Application

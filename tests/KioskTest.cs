@@ -14,6 +14,7 @@ public abstract class KioskTest : IDisposable
 {
     protected static readonly string today = DateTime.Today.ToString("MM-dd-yyyy");
     readonly string folder = Directory.CreateTempSubdirectory("kiosk").FullName;
+    readonly string databaseFile;
     protected KioskScene scene;
 
     protected FireBaseManager form => scene.fireBaseManager;
@@ -21,7 +22,8 @@ public abstract class KioskTest : IDisposable
     protected KioskTest()
     {
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
-        Environment.SetEnvironmentVariable("FIREBASE_DATABASE_FILE", Path.Combine(folder, "database.json"));
+        databaseFile = Path.Combine(folder, "database.json");
+        Environment.SetEnvironmentVariable("FIREBASE_DATABASE_FILE", databaseFile);
         scene = new KioskScene();
     }
 
@@ -57,8 +59,7 @@ public abstract class KioskTest : IDisposable
     /// </summary>
     protected JToken Database(string path)
     {
-        string file = Path.Combine(folder, "database.json");
-        JToken root = File.Exists(file) ? JToken.Parse(File.ReadAllText(file))["default"] : null;
+        JToken root = File.Exists(databaseFile) ? JToken.Parse(File.ReadAllText(databaseFile))["default"] : null;
         return path.Split('/').Aggregate(root, (node, key) => node?[key]);
     }
 

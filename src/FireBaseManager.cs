@@ -201,7 +201,7 @@ public class FireBaseManager : MonoBehaviour
     }
     public async void SaveUserOnline()
     {
-         if (playerName.text == "" || city.text == "" ||age.text == "" ||gender == "empty" || isAgreed == false ||mobileNumber.text == "")
+         if (playerName.text == "" || city.text == "" ||!int.TryParse(age.text, out _) ||gender == "empty" || isAgreed == false ||mobileNumber.text == "")
           {
 
                 return;
@@ -210,8 +210,6 @@ public class FireBaseManager : MonoBehaviour
         string machineId = PlayerPrefs.GetString("MachineId", "default");
         try
         {
-            // int.Parse throws on an age of only spaces, which the numeric filter allows; the
-            // catch then skips the online save.
             _playerData = new PlayerData(playerName.text, city.text, int.Parse(age.text), mobileNumber.text, gender);
 
             string userDataJson = JsonUtility.ToJson(_playerData);
@@ -238,17 +236,13 @@ public class FireBaseManager : MonoBehaviour
         }
         catch (Exception e)
         {
-            Debug.Log("Failed to save data ");
+            Debug.Log("Failed to save data " + e.Message);
         }
     }
 
-    /// <summary>
-    /// Unlike the online path, a parse failure here is not caught and propagates out of the async
-    /// void.
-    /// </summary>
     public async void SaveUserOffline()
     {
-        if (playerName.text == "" || city.text == "" || age.text == "" || gender == "empty" || isAgreed == false || mobileNumber.text == "")
+        if (playerName.text == "" || city.text == "" || !int.TryParse(age.text, out _) || gender == "empty" || isAgreed == false || mobileNumber.text == "")
         {
 
             return;
@@ -356,8 +350,8 @@ public class FireBaseManager : MonoBehaviour
         {
             userData = new Dictionary<string, Dictionary<string, Dictionary<string, PlayerData>>>();
             string jsonData = File.ReadAllText(filePathUserData);
-            // An empty file deserializes to null, which leaves userData null for every later save.
-            userData = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, Dictionary<string, PlayerData>>>>(jsonData);
+            // A null result from an empty file falls back to an empty dictionary.
+            userData = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, Dictionary<string, PlayerData>>>>(jsonData) ?? new Dictionary<string, Dictionary<string, Dictionary<string, PlayerData>>>();
         
             Debug.Log("User Data Loaded: " + jsonData);
         }
@@ -445,7 +439,7 @@ public class FireBaseManager : MonoBehaviour
         }
         catch (Exception e)
         {
-
+            Debug.Log("Failed to save data Offline");
         }
     }
 
@@ -490,7 +484,8 @@ public class FireBaseManager : MonoBehaviour
                 return TransactionResult.Success(mutableData);
             });
 
-            await reference.Child(MachineId + "/Users/" + date).Child(userId).Child("result").SetValueAsync(status);
+            // The visitor's entry is kept under the date it was registered on.
+            await reference.Child(MachineId + "/Users/" + this.date).Child(userId).Child("result").SetValueAsync(status);
         }
         catch (Exception e)
         {
@@ -533,14 +528,13 @@ public class FireBaseManager : MonoBehaviour
             string jsonData = JsonConvert.SerializeObject(new { Result = resultData }, Formatting.Indented);
             File.WriteAllText(filePathResultData, jsonData);
             Debug.Log("Data Saved: " + jsonData);
-
-            // The per-user result is written only after the tally file saved without throwing.
-            UpdateUserResultOffline(status);
         }
         catch (Exception e)
         {
-
+            Debug.Log("Failed to save data Offline");
         }
+
+        UpdateUserResultOffline(status);
     }
 
 

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -120,5 +121,16 @@ public class RegistrationTests : KioskTest
         Assert.Equal(new[] { "3", "" }, DataFile("UserData")["Users"][today].Values().Select(entry => (string)entry["result"]));
         Assert.Equal(2, Database("Users/" + today).Count());
         Assert.Equal(1, (int)DataFile("GiftsData")["Result"][today]["3"]);
+    }
+
+    [Fact]
+    public void AnEmptyUserFileFromAnEarlierRunIsStartedAfresh()
+    {
+        File.WriteAllText(Path.Combine(Application.dataPath, "Data", "default_UserData.json"), "");
+
+        scene = new KioskScene();
+        Register();
+
+        Assert.Equal("Asha", (string)Visitor().offline["playerName"]);
     }
 }

@@ -61,7 +61,7 @@ public class FireBaseManager : MonoBehaviour
 
     /// <summary>
     /// InitDataOffline must finish before any save, because the offline methods dereference
-    /// userData, data and resultData without null checks.
+    /// userData, gameData and resultData without null checks.
     /// </summary>
     private void Start()
     {
@@ -131,7 +131,7 @@ public class FireBaseManager : MonoBehaviour
     /// One single-key dictionary per day, for example [{"03-14-2025": 12}], which keeps the file as
     /// a list of date objects.
     /// </summary>
-    List<Dictionary<string, int>> data;
+    List<Dictionary<string, int>> gameData;
     List<Dictionary<string, int>> ResultData;
 
     /// <summary>
@@ -417,11 +417,11 @@ public class FireBaseManager : MonoBehaviour
     {
         
         bool dateFound = false;
-        foreach (var obj in data)
+        foreach (var dailyCount in gameData)
         {
-            if (obj.ContainsKey(date))
+            if (dailyCount.ContainsKey(date))
             {
-                obj[date] += 1;
+                dailyCount[date] += 1;
                 dateFound = true;
                 break;
             }
@@ -429,12 +429,12 @@ public class FireBaseManager : MonoBehaviour
 
         if (!dateFound)
         {
-            data.Add(new Dictionary<string, int> { { date, 1 } });
+            gameData.Add(new Dictionary<string, int> { { date, 1 } });
         }
 
         try
         {
-            string jsonData = JsonConvert.SerializeObject(data, Formatting.Indented);
+            string jsonData = JsonConvert.SerializeObject(gameData, Formatting.Indented);
             File.WriteAllText(filePathGameData, jsonData);
         }
         catch (Exception e)
@@ -447,14 +447,14 @@ public class FireBaseManager : MonoBehaviour
     {
         if (File.Exists(filePathGameData))
         {
-            data = new List<Dictionary<string, int>>();
+            gameData = new List<Dictionary<string, int>>();
             string jsonData = File.ReadAllText(filePathGameData);
             // A null result from an empty file falls back to an empty list.
-            data = JsonConvert.DeserializeObject<List<Dictionary<string, int>>>(jsonData) ?? new List<Dictionary<string, int>>();
+            gameData = JsonConvert.DeserializeObject<List<Dictionary<string, int>>>(jsonData) ?? new List<Dictionary<string, int>>();
         }
         else
         {
-            data = new List<Dictionary<string, int>>();
+            gameData = new List<Dictionary<string, int>>();
         }
     }
     #endregion
@@ -567,25 +567,25 @@ public class FireBaseManager : MonoBehaviour
     /// <summary>
     /// Each call appends one pushed object under the day's Gifts node.
     /// </summary>
-    public async void SaveGameData(Dictionary<string, string> hashMap)
+    public async void SaveGameData(Dictionary<string, string> giftData)
     {
         string date = DateTime.Today.ToString("MM-dd-yyyy");
         string MachineId = PlayerPrefs.GetString("MachineId", "default");
         try
         {
-            string giftDataJson = DictionaryToJson(hashMap);
+            string giftDataJson = DictionaryToJson(giftData);
 
-            string userId = reference?
+            string giftId = reference?
             .Child(MachineId +"/Gifts/" + date)?
             .Push()?
             .Key;
 
-            if (string.IsNullOrEmpty(userId))
+            if (string.IsNullOrEmpty(giftId))
             {
                 Debug.LogError("Failed to generate userId. Firebase reference might not be initialized.");
                 return;
             }
-          await reference.Child(MachineId + "/Gifts/" + date).Child(userId).SetRawJsonValueAsync(giftDataJson);
+          await reference.Child(MachineId + "/Gifts/" + date).Child(giftId).SetRawJsonValueAsync(giftDataJson);
 
         }
         catch (Exception e)

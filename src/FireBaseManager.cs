@@ -264,17 +264,7 @@ public class FireBaseManager : MonoBehaviour
         // millisecond overwrite each other.
         userIdOffline = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString();
         
-        PlayerData playerData = new PlayerData
-        {
-            age = int.Parse(age.text),
-            city = city.text,
-            gender = gender,
-            mobileNumber = mobileNumber.text,
-            playerName = playerName.text,
-            result = ""
-        };
-
-        userData["Users"][date][userIdOffline] = playerData;
+        userData["Users"][date][userIdOffline] = _playerData;
 
         try{
             string jsonData = JsonConvert.SerializeObject(userData, Formatting.Indented);
@@ -348,7 +338,6 @@ public class FireBaseManager : MonoBehaviour
     {
         if (File.Exists(filePathUserData))
         {
-            userData = new Dictionary<string, Dictionary<string, Dictionary<string, PlayerData>>>();
             string jsonData = File.ReadAllText(filePathUserData);
             // A null result from an empty file falls back to an empty dictionary.
             userData = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, Dictionary<string, PlayerData>>>>(jsonData) ?? new Dictionary<string, Dictionary<string, Dictionary<string, PlayerData>>>();
@@ -447,7 +436,6 @@ public class FireBaseManager : MonoBehaviour
     {
         if (File.Exists(filePathGameData))
         {
-            gameData = new List<Dictionary<string, int>>();
             string jsonData = File.ReadAllText(filePathGameData);
             // A null result from an empty file falls back to an empty list.
             gameData = JsonConvert.DeserializeObject<List<Dictionary<string, int>>>(jsonData) ?? new List<Dictionary<string, int>>();

@@ -45,12 +45,14 @@ public abstract class KioskTest : IDisposable
         form.SaveData();
     }
 
+    protected string DataFilePath(string name) => Path.Combine(folder, "Data", "default_" + name + ".json");
+
     /// <summary>
     /// The content of Data/default_{name}.json, or null where there is no such file.
     /// </summary>
     protected JToken DataFile(string name)
     {
-        string path = Path.Combine(folder, "Data", "default_" + name + ".json");
+        string path = DataFilePath(name);
         return File.Exists(path) ? JToken.Parse(File.ReadAllText(path)) : null;
     }
 

@@ -126,7 +126,7 @@ public class RegistrationTests : KioskTest
     [Fact]
     public void AnEmptyUserFileFromAnEarlierRunIsStartedAfresh()
     {
-        File.WriteAllText(Path.Combine(Application.dataPath, "Data", "default_UserData.json"), "");
+        File.WriteAllText(DataFilePath("UserData"), "");
 
         scene = new KioskScene();
         Register();
